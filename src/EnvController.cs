@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnvController : MonoBehaviour
+{
+    public WeatherEffect CurrentWeatherEffect;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Level : MonoBehaviour
+{
+    //--SET THESE IN THE INSPECTOR--------------
+    public AudioClip MusicClip;
+    public AudioClip MenuMusicClip;
+    public MusicVisualizer MusicVisualizer;
+}

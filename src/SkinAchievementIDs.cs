@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SkinAchievementIDs
+{
+    public string AndroidAchievementID = string.Empty;
+}

@@ -1,0 +1,15 @@
+// Stand-in for PlayerPrefsX, a community helper script that no registry serves: booleans kept in PlayerPrefs.
+using UnityEngine;
+
+public static class PlayerPrefsX
+{
+    public static bool GetBool(string name, bool defaultValue = false)
+    {
+        return PlayerPrefs.GetInt(name, defaultValue ? 1 : 0) == 1;
+    }
+
+    public static void SetBool(string name, bool value)
+    {
+        PlayerPrefs.SetInt(name, value ? 1 : 0);
+    }
+}
