@@ -16,18 +16,18 @@ namespace UnityEngine
         static List<Action> later = new List<Action>();
         static List<Coroutine> coroutines = new List<Coroutine>();
 
-        // A frame: Awake then Start once on each new component, the answers other stand-ins left for later,
-        // Update on enabled components, then the coroutines whose wait is over.
+        // A frame: Awake then Start once on each new component, the answers other stand-ins left before this
+        // frame, Update on enabled components, then the coroutines whose wait is over.
         public static void Frame()
         {
             Frames++;
+            List<Action> answers = new List<Action>(later);
+            later.Clear();
             List<MonoBehaviour> starting = new List<MonoBehaviour>(born);
             born.Clear();
             foreach (MonoBehaviour behaviour in starting) Call(behaviour, "Awake");
             foreach (MonoBehaviour behaviour in starting) Call(behaviour, "Start");
             living.AddRange(starting);
-            List<Action> answers = new List<Action>(later);
-            later.Clear();
             foreach (Action answer in answers) answer();
             foreach (MonoBehaviour behaviour in living.ToArray())
                 if (behaviour.enabled && behaviour.gameObject.activeSelf) Call(behaviour, "Update");

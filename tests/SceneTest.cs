@@ -1,0 +1,42 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts a new app: the engine, the store client and the settings empty, the output captured.
+/// </summary>
+public abstract class SceneTest
+{
+    protected readonly StringWriter Output = new StringWriter();
+    protected AndroidInAppPurchaseManager Store { get { return AndroidInAppPurchaseManager.Client; } }
+
+    protected SceneTest()
+    {
+        NewApp();
+        PlayerPrefs.DeleteAll();
+        System.Console.SetOut(Output);
+        System.Console.SetError(Output);
+    }
+
+    protected void NewApp()
+    {
+        Engine.Reset();
+        AndroidInAppPurchaseManager.Reset();
+    }
+
+    // The scene built and run as the start runs it: Awake, Start, the store connected and restored.
+    protected void Start()
+    {
+        Scene.Build();
+        Engine.Run(0.5f);
+    }
+
+    protected string Said()
+    {
+        string said = Output.ToString();
+        Output.GetStringBuilder().Clear();
+        return said;
+    }
+}
