@@ -114,10 +114,15 @@ public class SoundTests : SceneTest
     {
         Start();
         MusicVisualizer visualizer = GameController.Instance.Spawn.CurrentLevel.MusicVisualizer;
+        visualizer.gameObject.SetActive(false); // the engine sends it no Update: only SfxController does
         Sfx.ChangeMusicTrack(true);
         visualizer.transform.localScale = new Vector3(3f, 3f, 3f);
         Engine.Frame();
         Assert.Equal(Vector3.one, visualizer.transform.localScale);
+        visualizer.enabled = false;
+        visualizer.transform.localScale = new Vector3(3f, 3f, 3f);
+        Engine.Frame();
+        Assert.Equal(3f, visualizer.transform.localScale.x);
     }
 
     [Fact]
