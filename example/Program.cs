@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-    const float StepSeconds = 0.5f;
+    public const float StepSeconds = 0.5f;
 
     public static void Main()
     {

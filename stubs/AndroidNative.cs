@@ -62,7 +62,12 @@ public class AndroidInventory
 
     public bool IsProductPurchased(string sku)
     {
-        return owned.Exists(purchase => purchase.SKU == sku);
+        return Owned(sku) != null;
+    }
+
+    internal GooglePurchaseTemplate Owned(string sku)
+    {
+        return owned.Find(purchase => purchase.SKU == sku);
     }
 }
 
@@ -130,7 +135,7 @@ public class AndroidInAppPurchaseManager
     {
         Engine.Later(() =>
         {
-            GooglePurchaseTemplate purchase = Inventory.owned.Find(owned => owned.SKU == sku);
+            GooglePurchaseTemplate purchase = Inventory.Owned(sku);
             BillingResult result;
             if (purchase != null)
                 result = new BillingResult(BillingResponseCodes.ITEM_ALREADY_OWNED, "Item already owned", purchase);
@@ -150,7 +155,7 @@ public class AndroidInAppPurchaseManager
     {
         Engine.Later(() =>
         {
-            GooglePurchaseTemplate purchase = Inventory.owned.Find(owned => owned.SKU == sku);
+            GooglePurchaseTemplate purchase = Inventory.Owned(sku);
             Inventory.owned.Remove(purchase);
             ActionProductConsumed?.Invoke(purchase != null
                 ? new BillingResult(BillingResponseCodes.OK, "Consumed", purchase)

@@ -14,23 +14,18 @@ public abstract class SceneTest
 
     protected SceneTest()
     {
-        NewApp();
+        Engine.Reset();
+        AndroidInAppPurchaseManager.Reset();
         PlayerPrefs.DeleteAll();
         System.Console.SetOut(Output);
         System.Console.SetError(Output);
-    }
-
-    protected void NewApp()
-    {
-        Engine.Reset();
-        AndroidInAppPurchaseManager.Reset();
     }
 
     // The scene built and run as the start runs it: Awake, Start, the store connected and restored.
     protected void Start()
     {
         Scene.Build();
-        Engine.Run(0.5f);
+        Engine.Run(Program.StepSeconds);
     }
 
     protected string Said()
