@@ -201,14 +201,14 @@ public class PurchaseController : MonoBehaviour
         }
 
 
-        List<Player> lplayerPrefabs = GameController.Instance.skinsController.playerPrefabs;
-        for (int i = 0; i < lplayerPrefabs.Count; i++)
+        List<Player> playerPrefabs = GameController.Instance.skinsController.playerPrefabs;
+        for (int i = 0; i < playerPrefabs.Count; i++)
         {
-            string androidSKU = lplayerPrefabs[i].PurchaseIds.AndroidPurchaseID;
+            string androidSKU = playerPrefabs[i].PurchaseIds.AndroidPurchaseID;
 
             if (productIdentifier == androidSKU)
             {
-                unlockedSkin = lplayerPrefabs[i];
+                unlockedSkin = playerPrefabs[i];
                 break;
             }
         }
@@ -281,12 +281,12 @@ public class PurchaseController : MonoBehaviour
             return;
         }
 
-        List<Player> lplayerPrefabs = GameController.Instance.skinsController.playerPrefabs;
-        for (int i = 0; i < lplayerPrefabs.Count; i++)
+        List<Player> playerPrefabs = GameController.Instance.skinsController.playerPrefabs;
+        for (int i = 0; i < playerPrefabs.Count; i++)
         {
-            if (lplayerPrefabs[i].PurchaseIds.IOSPurchaseID != string.Empty)
+            if (playerPrefabs[i].PurchaseIds.IOSPurchaseID != string.Empty)
             {
-                AddProductAndroid(lplayerPrefabs[i].PurchaseIds.AndroidPurchaseID, lplayerPrefabs[i].Label);
+                AddProductAndroid(playerPrefabs[i].PurchaseIds.AndroidPurchaseID, playerPrefabs[i].Label);
             }
         }
 
@@ -317,7 +317,7 @@ public class PurchaseController : MonoBehaviour
 
         if (result.IsSuccess)
         {
-            RetriveProducts();
+            RetrieveProducts();
             if (IsPurchasePending)
             {
                 AndroidInAppPurchaseManager.Client.Purchase(PendingPurchaseID);
@@ -351,9 +351,9 @@ public class PurchaseController : MonoBehaviour
         Debug.Log("Connection Responce: " + result.Response.ToString() + " " + result.Message);
     }
 
-    void OnRetrieveProductsFinised(BillingResult result)
+    void OnRetrieveProductsFinished(BillingResult result)
     {
-        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinised;
+        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
 
 
 
@@ -439,14 +439,14 @@ public class PurchaseController : MonoBehaviour
         RestoreAndroid();
     }
 
-    void RetriveProducts()
+    void RetrieveProducts()
     {
         if (AndroidInAppPurchaseManager.Client.IsProductRetrievingInProcess)
         {
             return;
         }
 
-        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinised;
+        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinished;
         AndroidInAppPurchaseManager.Client.RetrieveProducDetails();
     }
 
