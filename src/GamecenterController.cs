@@ -13,7 +13,7 @@ public class GamecenterController : MonoBehaviour
         _instance = this;
     }
 
-    public void ReportAchievment(SkinAchievementIDs ids, float percent)
+    public void ReportAchievement(SkinAchievementIDs ids, float percent)
     {
         Debug.Log("Achievement reported: " + ids.AndroidAchievementID + " " + percent + "%");
     }

@@ -228,7 +228,7 @@ public class PurchaseController : MonoBehaviour
             GameController.Instance.skinsController.UnlockSkin(unlockedSkin.ID);
             StartCoroutine(Timer.Start(1f, false, () =>
             {
-                GamecenterController.Instance.ReportAchievment(unlockedSkin.AchievementIds, 100f);
+                GamecenterController.Instance.ReportAchievement(unlockedSkin.AchievementIds, 100f);
 
 
             }));
