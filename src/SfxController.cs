@@ -53,7 +53,7 @@ public class SfxController : MonoBehaviour
 
     //AUDIO STATE-----
     private bool _soundOn = true;
-    private bool _MusicOn = true;
+    private bool _musicOn = true;
 
     public bool SoundOn
     {
@@ -79,13 +79,13 @@ public class SfxController : MonoBehaviour
     {
         get
         {
-            return _MusicOn;
+            return _musicOn;
         }
         set
         {
-            _MusicOn = value;
+            _musicOn = value;
 
-            MusicPlayer.mute = !_MusicOn;
+            MusicPlayer.mute = !_musicOn;
         }
     }
     //----------------
