@@ -394,18 +394,13 @@ public class PurchaseController : MonoBehaviour
             }
             else if (productTemplate.SKU.Equals(purchaseSnailsids.AndroidPurchaseID))
             {
-                string priceINAPP = productTemplate.LocalizedPrice;
-
-              
-                PlayerPrefs.SetString("SNAILSPRICE", priceINAPP);
+                PlayerPrefs.SetString("SNAILSPRICE", productTemplate.LocalizedPrice);
 
                 Debug.Log("Loaded product: " + productTemplate.Title + " " + productTemplate.LocalizedPrice);
             }
             else if (productTemplate.SKU.Equals(purchaseShieldsids.AndroidPurchaseID))
             {
-                string priceINAPP = productTemplate.LocalizedPrice;
-
-                PlayerPrefs.SetString("SHIELDSPRICE", priceINAPP);
+                PlayerPrefs.SetString("SHIELDSPRICE", productTemplate.LocalizedPrice);
 
                 Debug.Log("Loaded product: " + productTemplate.Title + " " + productTemplate.LocalizedPrice);
             }
@@ -414,18 +409,13 @@ public class PurchaseController : MonoBehaviour
 
             else if (productTemplate.SKU.Equals(purchaseSnailsBIGids.AndroidPurchaseID))
             {
-                string priceINAPP = productTemplate.LocalizedPrice;
-
-
-                PlayerPrefs.SetString("SNAILSPRICEBIG", priceINAPP);
+                PlayerPrefs.SetString("SNAILSPRICEBIG", productTemplate.LocalizedPrice);
 
                 Debug.Log("Loaded product: " + productTemplate.Title + " " + productTemplate.LocalizedPrice);
             }
             else if (productTemplate.SKU.Equals(purchaseShieldsBIGids.AndroidPurchaseID))
             {
-                string priceINAPP = productTemplate.LocalizedPrice;
-
-                PlayerPrefs.SetString("SHIELDSPRICEBIG", priceINAPP);
+                PlayerPrefs.SetString("SHIELDSPRICEBIG", productTemplate.LocalizedPrice);
 
                 Debug.Log("Loaded product: " + productTemplate.Title + " " + productTemplate.LocalizedPrice);
             }
