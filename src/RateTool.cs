@@ -78,13 +78,10 @@ public class RateTool : MonoBehaviour
 
     public static void RateAppDirect()
     {
-        string URL = string.Empty;
-       
-            URL = Instance.AndtoidRateUrl;
-    
+        string url = Instance.AndtoidRateUrl;
 
-        Debug.Log("****** REDIRECTING TO RATE URL: " + URL);
-        Application.OpenURL(URL);
+        Debug.Log("****** REDIRECTING TO RATE URL: " + url);
+        Application.OpenURL(url);
 
         if (Instance)
             Instance.WasRateClicked = true;
